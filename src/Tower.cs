@@ -178,7 +178,7 @@ public class Tower : MonoBehaviour
             // Building rises one floor height per new floor, so the newest floor ends at the base.
             building.transform.Translate(Vector3.up * floorHeight);
             building.transform.Rotate(Vector3.up, 3);
-            BoardManager.instance.textMeshes[config.stage - 1].text = (i + (config.isChest ? 20 : 1)).ToString();
+            BoardManager.instance.textMeshes[config.stage - 1].text = (i + 1 + (config.isChest ? 20 : 1)).ToString();
 
             gemNow.transform.Translate(Vector3.up * floorHeight);
             gemNow.transform.Rotate(Vector3.up, 3);

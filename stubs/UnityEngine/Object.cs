@@ -75,7 +75,7 @@ namespace UnityEngine
     public class GameObject : Object
     {
         public int layer;
-        public bool activeSelf = true;
+        public bool activeSelf { get; internal set; } = true;
         public readonly Transform transform;
         internal readonly List<Component> components = new List<Component>();
 
