@@ -38,10 +38,7 @@ namespace UnityEngine
         private static GameObject Clone(GameObject original, Transform parent)
         {
             var map = new Dictionary<object, object>();
-            GameObject clone = Copy(original, map);
-            clone.transform.parent = parent;
-            clone.transform.localPosition = original.transform.localPosition;
-            clone.transform.localRotation = original.transform.localRotation;
+            GameObject clone = Copy(original, parent, map);
             // Public fields are copied, references inside the cloned hierarchy point at the copies.
             foreach (var pair in map) {
                 if (pair.Key is not Component || pair.Key is Transform) continue;
@@ -53,21 +50,19 @@ namespace UnityEngine
             return clone;
         }
 
-        private static GameObject Copy(GameObject original, Dictionary<object, object> map)
+        private static GameObject Copy(GameObject original, Transform parent, Dictionary<object, object> map)
         {
             var copy = new GameObject(original.name) { layer = original.layer, activeSelf = original.activeSelf };
             map[original] = copy;
             map[original.transform] = copy.transform;
+            copy.transform.parent = parent;
+            copy.transform.localPosition = original.transform.localPosition;
+            copy.transform.localRotation = original.transform.localRotation;
             copy.transform.localScale = original.transform.localScale;
             foreach (Component c in original.components.Skip(1)) {
                 map[c] = copy.Attach((Component)Activator.CreateInstance(c.GetType()));
             }
-            foreach (Transform child in original.transform) {
-                GameObject childCopy = Copy(child.gameObject, map);
-                childCopy.transform.parent = copy.transform;
-                childCopy.transform.localPosition = child.localPosition;
-                childCopy.transform.localRotation = child.localRotation;
-            }
+            foreach (Transform child in original.transform) Copy(child.gameObject, copy.transform, map);
             return copy;
         }
     }
