@@ -104,6 +104,7 @@ public class Tower : MonoBehaviour
                 // With no floors left, thunder still removes five of the remaining hits.
                 hitNeed = Mathf.Max(0, hitNeed - thunderDestry);
             }
+            BoardManager.instance.textMeshes[config.stage - 1].text = hitNeed.ToString();
             if (hitNeed == 0) {
                 GameManager.GetInstance().PassStage();
                 gemNow.SetActive(false);

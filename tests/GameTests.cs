@@ -176,7 +176,7 @@ public class GameTests : IDisposable
         Assert.True(scene.Press("thunder"));
         scene.Run(0.4f);
         Assert.Empty(Scene.Find<Wall>(scene.tower.transform));
-        Assert.Equal((5, 25, score + 5), (Floors, scene.tower.hitNeed, Score));
+        Assert.Equal((5, 25, "25", score + 5), (Floors, scene.tower.hitNeed, scene.board.textMeshes[1].text, Score));
         Assert.False(scene.ui.inThunder.activeSelf);
     }
 
@@ -237,7 +237,7 @@ public class GameTests : IDisposable
         Vector3 at = scene.tower.transform.position;
         Object.Instantiate(scene.player.thunder, at, Quaternion.identity);
         scene.Run(0.02f);
-        Assert.Equal((0, 15), (Floors, scene.tower.hitNeed));
+        Assert.Equal((0, 15, "15"), (Floors, scene.tower.hitNeed, scene.board.textMeshes[0].text));
 
         // Hits after the stage passed don't count.
         for (int i = 0; i < 3; i++) {
