@@ -35,9 +35,7 @@ public class BoardManager : MonoBehaviour
         // level 9 gives 2..3, level 27 gives 2..4.
         config.towerCount = UnityEngine.Random.Range(2, 2 + (int)Mathf.Log(level, 3));
 
-        // colorItemCounts and the colors table are not read; level colours come from Random.value
-        // instead.
-        int colorItemCounts = colors.Length;
+        // The colors table is not read; level colours come from Random.value instead.
         config.color1 = new Color(UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value);
         config.color2 = new Color(UnityEngine.Random.value, UnityEngine.Random.value, UnityEngine.Random.value);
 
