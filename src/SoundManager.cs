@@ -18,7 +18,7 @@ public class SoundManager : MonoBehaviour
     /// <summary>
     /// Replays the single clip; a new hit restarts it.
     /// </summary>
-    public void PlayhitSound() {
+    public void PlayHitSound() {
         audioSource.Play();
     }
 }

@@ -22,7 +22,7 @@ public class Tower : MonoBehaviour
     private bool isActive;
     private float floorHeight = 0.14f;
     private float buildingRotateSpeed = 20f;
-    private int thunderDestry = 5;
+    private int thunderDestroy = 5;
 
     private void Update()
     {
@@ -47,7 +47,7 @@ public class Tower : MonoBehaviour
                 return;
             }
             hitNeed--;
-            SoundManager.instance.PlayhitSound();
+            SoundManager.instance.PlayHitSound();
             BoardManager.instance.textMeshes[config.stage - 1].text = hitNeed.ToString();
 
             if (floorNowCount > 0) {
@@ -77,13 +77,13 @@ public class Tower : MonoBehaviour
                 return;
             }
             // Fade lift is set by how many floors this strike actually removes, up to five.
-            int thunderDestryReal = floorNowCount >= thunderDestry ? thunderDestry : floorNowCount;
+            int thunderDestroyReal = floorNowCount >= thunderDestroy ? thunderDestroy : floorNowCount;
             if (floorNowCount > 0) {
-                for (int i = 0; i < thunderDestry; i++) {
+                for (int i = 0; i < thunderDestroy; i++) {
                     if (floorNowCount > 0) {
                         floorNowCount--;
                         hitNeed--;
-                        floorNow[floorNowCount].GetComponent<Floor>().ProcessFade(thunderDestryReal * floorHeight);
+                        floorNow[floorNowCount].GetComponent<Floor>().ProcessFade(thunderDestroyReal * floorHeight);
                         building.transform.Translate(Vector3.down * floorHeight);
                         gemNow.transform.Translate(Vector3.down * floorHeight);
                         GameManager.GetInstance().PlusScore();
@@ -102,7 +102,7 @@ public class Tower : MonoBehaviour
                 
             } else {
                 // With no floors left, thunder still removes five of the remaining hits.
-                hitNeed = Mathf.Max(0, hitNeed - thunderDestry);
+                hitNeed = Mathf.Max(0, hitNeed - thunderDestroy);
             }
             BoardManager.instance.textMeshes[config.stage - 1].text = hitNeed.ToString();
             if (hitNeed == 0) {
